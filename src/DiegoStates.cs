@@ -13,6 +13,7 @@ namespace JJBAMod.Survivors.Diego
         {
             Content.AddEntityState(typeof(TheWorldPunch));
             Content.AddEntityState(typeof(KnifeThrow));
+            Content.AddEntityState(typeof(TheWorldDash));
             Content.AddEntityState(typeof(MudaRush));
             Content.AddEntityState(typeof(TheWorldUltimate));
             Content.AddEntityState(typeof(TheWorldTimeStop));

@@ -21,6 +21,9 @@ namespace JJBAMod.Survivors.Diego
         public const float knifeSpread = 7f;
         public const float knifeSpeed = 110f;
 
+        public const float dashDamageCoefficient = 3.5f;
+        public const float dashStandCost = 18f;
+
         public const int rushHits = 12;
         public const float rushHitDamageCoefficient = 0.7f;
         public const float rushFinisherDamageCoefficient = 5f;
@@ -44,8 +47,8 @@ namespace JJBAMod.Survivors.Diego
         public const float ultimateExplosionRadius = 10f;
         public const float ultimateExplosionDamageCoefficient = 2.5f;
 
-        public const float timeSkipDistance = 24f;
-        public const float timeSkipDamageCoefficient = 4f;
+        public const float timeSkipDistance = 14f;
+        public const float timeSkipDamageCoefficient = 7f;
         public const float timeSkipStandCost = 20f;
         public const float timeSkipCooldown = 8f;
 

@@ -50,6 +50,11 @@ namespace JJBAMod.Survivors.Diego
                 $"Time stops for an instant and you <style=cIsUtility>dash {DiegoStaticValues.timeSkipDistance}m</style> where you aim. " +
                 $"The World hits everything in your path for <style=cIsDamage>{DiegoStaticValues.timeSkipDamageCoefficient * 100f}% damage</style> and <style=cIsDamage>stuns</style>.");
 
+            Language.Add(prefix + "UTILITY_DASH_NAME", "The World: Charge");
+            Language.Add(prefix + "UTILITY_DASH_DESCRIPTION",
+                "<style=cIsUtility>Dash</style> forward behind The World, " +
+                $"which strikes everything in your path for <style=cIsDamage>{DiegoStaticValues.dashDamageCoefficient * 100f}% damage</style>.");
+
             Language.Add(prefix + "SPECIAL_RUSH_NAME", "MUDA MUDA MUDA");
             Language.Add(prefix + "SPECIAL_RUSH_DESCRIPTION",
                 $"The World punches the locked-on enemy <style=cIsDamage>{DiegoStaticValues.rushHits} times for {DiegoStaticValues.rushHitDamageCoefficient * 100f}% damage</style> each, then hits once more for <style=cIsDamage>{DiegoStaticValues.rushFinisherDamageCoefficient * 100f}% damage</style>.");
@@ -62,11 +67,11 @@ namespace JJBAMod.Survivors.Diego
             Language.Add(prefix + "TIMESTOP_LABEL", "TIME STOPPED");
             Language.Add(prefix + "ULTIMATE_TITLE", "THE WORLD");
 
-            Language.Add(prefix + "STANDSPECIAL_NAME", "Gasoline");
+            Language.Add(prefix + "STANDSPECIAL_NAME", "Time Skip");
             Language.Add(prefix + "STANDSPECIAL_DESCRIPTION",
-                "<style=cIsUtility>Stand special.</style> The World hurls a can of gasoline that bursts for " +
-                $"<style=cIsDamage>{DiegoStaticValues.gasolineBlastDamageCoefficient * 100f}% damage</style> and leaves a pool of fire that <style=cIsDamage>ignites</style> " +
-                $"and burns for <style=cIsDamage>{DiegoStaticValues.gasolineFireDamageCoefficient * DiegoStaticValues.gasolineFireTicksPerSecond * 100f}% damage</style> a second for {DiegoStaticValues.gasolineFireDuration} seconds.");
+                "<style=cIsUtility>Stand special.</style> Time stops for an instant and " +
+                $"you appear <style=cIsUtility>behind</style> the locked-on enemy (or {DiegoStaticValues.timeSkipDistance}m ahead), " +
+                $"as The World strikes for <style=cIsDamage>{DiegoStaticValues.timeSkipDamageCoefficient * 100f}% damage</style> and <style=cIsDamage>stuns</style>.");
 
         }
     }

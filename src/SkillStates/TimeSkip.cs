@@ -1,6 +1,7 @@
 using EntityStates;
 using JJBAMod.Modules;
 using JJBAMod.Modules.Stands;
+using JJBAMod.Survivors.Diego.Components;
 using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
