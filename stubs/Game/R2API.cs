@@ -14,8 +14,7 @@ namespace R2API
         /// <summary>A copy that is a prefab: it receives no messages until instantiated.</summary>
         public static GameObject InstantiateClone(this GameObject g, string nameToSet, bool registerNetwork = true)
         {
-            var clone = UnityEngine.Object.Instantiate(g);
-            UnityEngine.Object.MakeAsset(clone);
+            var clone = UnityEngine.Object.InstantiateAsset(g);
             clone.name = nameToSet;
             return clone;
         }

@@ -52,7 +52,7 @@ namespace UnityEngine
             }
         }
 
-        // True when this object's hierarchy is an asset (loaded from a bundle or marked by MakeAsset): it gets no messages.
+        // True when this object's hierarchy is an asset (loaded from a bundle or made by InstantiateAsset): it gets no messages.
         internal bool isAsset
         {
             get

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -21,46 +22,10 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
 
-        public static float Min(params float[] values)
-        {
-            float r = values.Length > 0 ? values[0] : 0f;
-            foreach (float v in values)
-            {
-                r = v < r ? v : r;
-            }
-            return r;
-        }
-
-        public static int Min(params int[] values)
-        {
-            int r = values.Length > 0 ? values[0] : 0;
-            foreach (int v in values)
-            {
-                r = v < r ? v : r;
-            }
-            return r;
-        }
-
-        public static float Max(params float[] values)
-        {
-            float r = values.Length > 0 ? values[0] : 0f;
-            foreach (float v in values)
-            {
-                r = v > r ? v : r;
-            }
-            return r;
-        }
-
-        public static int Max(params int[] values)
-        {
-            int r = values.Length > 0 ? values[0] : 0;
-            foreach (int v in values)
-            {
-                r = v > r ? v : r;
-            }
-            return r;
-        }
-
+        public static float Min(params float[] values) => values.Length > 0 ? values.Min() : 0f;
+        public static int Min(params int[] values) => values.Length > 0 ? values.Min() : 0;
+        public static float Max(params float[] values) => values.Length > 0 ? values.Max() : 0f;
+        public static int Max(params int[] values) => values.Length > 0 ? values.Max() : 0;
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);

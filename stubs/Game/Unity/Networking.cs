@@ -146,33 +146,17 @@ namespace UnityEngine.Networking
             w.Write(bytes);
         }
 
-        public void Write(Vector2 v)
-        {
-            Write(v.x);
-            Write(v.y);
-        }
+        public void Write(Vector2 v) => Floats(v.x, v.y);
+        public void Write(Vector3 v) => Floats(v.x, v.y, v.z);
+        public void Write(Quaternion q) => Floats(q.x, q.y, q.z, q.w);
+        public void Write(Color c) => Floats(c.r, c.g, c.b, c.a);
 
-        public void Write(Vector3 v)
+        private void Floats(params float[] values)
         {
-            Write(v.x);
-            Write(v.y);
-            Write(v.z);
-        }
-
-        public void Write(Quaternion q)
-        {
-            Write(q.x);
-            Write(q.y);
-            Write(q.z);
-            Write(q.w);
-        }
-
-        public void Write(Color c)
-        {
-            Write(c.r);
-            Write(c.g);
-            Write(c.b);
-            Write(c.a);
+            foreach (float f in values)
+            {
+                w.Write(f);
+            }
         }
 
         public void Write(NetworkInstanceId value) => WritePackedUInt32(value.Value);

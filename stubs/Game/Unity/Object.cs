@@ -45,8 +45,8 @@ namespace UnityEngine
         {
         }
 
-        // Stand-in only: marks a root GameObject (and so its hierarchy) as an asset that receives no messages.
-        internal static void MakeAsset(GameObject go) => go.assetFlag = true;
+        // Stand-in only: a copy that is an asset (a prefab) from the start, so it receives no messages.
+        internal static GameObject InstantiateAsset(GameObject original) => Clone(original, null, false, null, true);
 
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -130,7 +130,7 @@ namespace UnityEngine
             public int GetHashCode(Object o) => RuntimeHelpers.GetHashCode(o);
         }
 
-        private static T Clone<T>(T original, Transform parent, bool worldStays, (Vector3 pos, Quaternion rot)? place) where T : Object
+        private static T Clone<T>(T original, Transform parent, bool worldStays, (Vector3 pos, Quaternion rot)? place, bool asAsset = false) where T : Object
         {
             if (!original)
             {
@@ -170,6 +170,7 @@ namespace UnityEngine
             {
                 Engine.building--;
             }
+            root.assetFlag |= asAsset;
             Engine.AwakeTree(root);
             return (T)map[original];
         }

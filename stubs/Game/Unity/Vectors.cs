@@ -25,25 +25,14 @@ namespace UnityEngine
 
         public float this[int index]
         {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-                }
-            }
+            get => index == 0 ? x : index == 1 ? y : index == 2 ? z : throw new IndexOutOfRangeException("Invalid Vector3 index!");
             set
             {
-                switch (index)
+                if (index < 0 || index > 2)
                 {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
+                    throw new IndexOutOfRangeException("Invalid Vector3 index!");
                 }
+                this = new Vector3(index == 0 ? value : x, index == 1 ? value : y, index == 2 ? value : z);
             }
         }
 
