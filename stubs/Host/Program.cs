@@ -4,6 +4,7 @@
 //   Host [primary|secondary|utility|special|standspecial|ultimate|cutscene|gasoline ...]
 //        [--enemy x,y,z] [--boss x,y,z] [--aim x,y,z] [--move x,y,z] [--time s] [--presses n]
 //        [--every s] [--hold] [--gauge g] [--attack-speed a] [--enemy-projectile] [--bundle path]
+//        [--watch s]  (log where Diego, the enemies and the projectiles are every s seconds)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,7 +31,7 @@ public static class Program
         var enemies = new List<(Vector3 position, bool boss)>();
         Vector3 aim = Vector3.forward, move = Vector3.zero;
         float? time = null, gauge = null;
-        float every = 0.5f, attackSpeed = 1f;
+        float every = 0.5f, attackSpeed = 1f, watch = 0f;
         int presses = 1;
         bool hold = false, enemyProjectile = false;
         string bundle = null;
@@ -50,6 +51,7 @@ public static class Program
                 case "--attack-speed": attackSpeed = Num(args[++i]); break;
                 case "--enemy-projectile": enemyProjectile = true; break;
                 case "--bundle": bundle = args[++i]; break;
+                case "--watch": watch = Num(args[++i]); break;
                 default:
                     if (!Jobs.Contains(args[i]))
                     {
@@ -127,13 +129,23 @@ public static class Program
                     pressed += due ? 1 : 0;
                 }
                 Engine.Step();
+                if (watch > 0f && (s + 1) % Mathf.Max(1, Mathf.RoundToInt(watch / Time.fixedDeltaTime)) == 0)
+                    Watch(diego, spawned);
             }
         }
 
-        Debug.Log($"--- after: Diego at {diego.transform.position}, facing {diego.transform.forward}, gauge {standUser.GetType().GetField("gauge").GetValue(standUser)}");
+        Debug.Log($"--- after: Diego at {diego.transform.position}, facing {diego.transform.forward}, gauge {standUser.GetType().GetField("gauge").GetValue(standUser)}, right hand holds {Held(diego)}");
         foreach (var enemy in spawned)
-            Debug.Log($"{enemy.name} at {enemy.transform.position}: health {enemy.healthComponent.health:0.##}/{enemy.maxHealth:0.##}");
+            Debug.Log($"{enemy.name} at {enemy.transform.position}: health {Mathf.Max(0f, enemy.healthComponent.health):0.##}/{enemy.maxHealth:0.##}");
         return 0;
+    }
+
+    private static void Watch(GameObject diego, List<CharacterBody> enemies)
+    {
+        var projectiles = InstanceTracker.GetInstancesList<ProjectileController>().Where(p => p)
+            .Select(p => $"{p.name} {p.transform.position}{(p.GetComponent<Rigidbody>() is Rigidbody r && r.isKinematic ? " held" : "")}");
+        Debug.Log($"watch: Diego {diego.transform.position} holding {Held(diego)}; " + string.Join("; ", enemies.Select(e => $"{e.name} {e.transform.position} {EntityStateMachine.FindByCustomName(e.gameObject, "Body").state.GetType().Name}"))
+                  + "; " + string.Join("; ", projectiles));
     }
 
     private static GenericSkill Skill(GameObject body, string job)
@@ -193,7 +205,8 @@ public static class Program
         Console.WriteLine($"  stand user: {Text((string)Get(definition, "standNameToken"))}, gauge {Get(definition, "maxGauge")}, model {Name((Object)Get(definition, "standModelPrefab"))}");
         Console.WriteLine($"  tracker: {Get(Component(prefab, "StandTracker"), "maxTrackingDistance")} m");
         Console.WriteLine($"  sound events: {string.Join(", ", ContentManager.networkSoundEventDefs.Select(e => $"{e.eventName}#{(int)e.index}"))}");
-        Console.WriteLine($"  projectiles: {string.Join(", ", ContentManager.projectilePrefabs.Select(p => p.name))}");
+        foreach (var projectile in ContentManager.projectilePrefabs)
+            Console.WriteLine($"  projectile {projectile.name}: {Settings(projectile)}");
         foreach (var master in ContentManager.masterPrefabs)
         {
             var ai = master.GetComponent<BaseAI>();
@@ -201,6 +214,32 @@ public static class Program
             foreach (var driver in master.GetComponents<AISkillDriver>())
                 Console.WriteLine($"    driver \"{driver.customName}\": {driver.skillSlot}, {driver.minDistance}-{driver.maxDistance} m, ready {driver.requireSkillReady}, {driver.movementType}");
         }
+    }
+
+    /// <summary>The settings of a projectile prefab's movers, explosion and damage zone.</summary>
+    private static string Settings(GameObject projectile)
+    {
+        var parts = new List<string>();
+        if (projectile.GetComponent<ProjectileSimple>() is ProjectileSimple simple && simple)
+            parts.Add($"speed {simple.desiredForwardSpeed}, lifetime {simple.lifetime} s");
+        if (projectile.GetComponent<ProjectileImpactExplosion>() is ProjectileImpactExplosion e && e)
+            parts.Add($"explosion radius {e.blastRadius}, lifetime {e.lifetime} s, falloff {e.falloffModel}, " +
+                      $"children {(e.fireChildren ? $"{e.childrenCount} x {Name(e.childrenProjectilePrefab)} at {e.childrenDamageCoefficient}" : "none")}");
+        if (projectile.GetComponent<ProjectileSingleTargetImpact>())
+            parts.Add("single-target impact");
+        if (projectile.GetComponent<ProjectileDotZone>() is ProjectileDotZone zone && zone)
+            parts.Add($"damage zone {zone.resetFrequency} ticks/s for {zone.lifetime} s at {zone.damageCoefficient}, " +
+                      $"{projectile.GetComponent<ProjectileDamage>().damageType}");
+        if (projectile.GetComponent<Rigidbody>() is Rigidbody body && body)
+            parts.Add($"gravity {body.useGravity}, frozen rotation {body.freezeRotation}");
+        parts.AddRange(projectile.GetComponents<MonoBehaviour>().Select(b => b.GetType()).Where(t => t.Namespace.StartsWith("JJBAMod")).Select(t => t.Name));
+        return string.Join(", ", parts);
+    }
+
+    private static string Held(GameObject body)
+    {
+        var hand = body.GetComponent<ModelLocator>().modelTransform.GetComponent<ChildLocator>().FindChild("HandR");
+        return hand.childCount > 1 ? string.Join(", ", Enumerable.Range(1, hand.childCount - 1).Select(i => hand.GetChild(i).name)) : "nothing";
     }
 
     private static string WithBundle(string folder, string bundle)

@@ -55,6 +55,8 @@ namespace JJBAMod.Modules.Stands
         private Transform model;
         private float actionLeft;
         private HurtBox actionTarget;
+        private Vector3 actionDirection;
+        private float actionReach;
         private readonly List<GameObject> afterimages = new List<GameObject>();
 
         private string StandName => RoR2.Language.GetString(definition.standNameToken);
@@ -99,11 +101,11 @@ namespace JJBAMod.Modules.Stands
         {
             actionTarget = null;
             actionLeft = duration;
+            actionDirection = direction.normalized;
+            actionReach = reach;
             SetActionScale();
-            var flat = direction.normalized;
-            StandObject.transform.position = transform.position + flat * reach;
-            StandObject.transform.rotation = Util.QuaternionSafeLookRotation(flat);
-            Debug.Log($"{StandName} acts at {StandObject.transform.position} facing {flat} for {duration:0.##} s");
+            FollowDirection();
+            Debug.Log($"{StandName} acts at {StandObject.transform.position} facing {actionDirection} for {duration:0.##} s");
         }
 
         /// <summary>Sends the stand to stand off the target, facing it, for the duration.</summary>
@@ -162,9 +164,18 @@ namespace JJBAMod.Modules.Stands
             }
             if (actionTarget)
                 FollowTarget();
+            else
+                FollowDirection();
             actionLeft -= Time.fixedDeltaTime;
             if (actionLeft <= 0f)
                 EndAction();
+        }
+
+        /// <summary>The stand keeps ahead of its user along the action's direction.</summary>
+        private void FollowDirection()
+        {
+            StandObject.transform.position = transform.position + actionDirection * actionReach;
+            StandObject.transform.rotation = Util.QuaternionSafeLookRotation(actionDirection);
         }
 
         private void FollowTarget()

@@ -328,8 +328,13 @@ namespace RoR2
 
         public void SetStun(float duration)
         {
-            if (!canBeStunned || !targetStateMachine || !targetStateMachine.CanInterruptState(EntityStates.InterruptPriority.Pain))
+            if (!canBeStunned || !targetStateMachine)
                 return;
+            if (!targetStateMachine.CanInterruptState(EntityStates.InterruptPriority.Pain))
+            {
+                Debug.Log($"{name} can't be stunned now: {targetStateMachine.state.GetType().Name} holds it");
+                return;
+            }
             targetStateMachine.SetInterruptState(new EntityStates.StunState { stunDuration = duration }, EntityStates.InterruptPriority.Pain);
         }
     }

@@ -62,9 +62,9 @@ namespace RoR2
             nextState = null;
             newState.outer = this;
             state?.OnExit();
-            state = newState;
-            if (!(newState is Idle || newState is Uninitialized))
+            if (!(state is Uninitialized && newState is Idle))
                 Debug.Log($"{name} [{customName}] enters {newState.GetType().Name}");
+            state = newState;
             newState.OnEnter();
         }
 
