@@ -75,6 +75,7 @@ namespace BepInEx.Bootstrap
         /// </summary>
         public static void LoadPlugins(string folder)
         {
+            PluginInfos.Clear();
             var found = new Dictionary<string, PluginInfo>();
             foreach (var path in Directory.GetFiles(folder, "*.dll").OrderBy(p => p, StringComparer.Ordinal))
             {
