@@ -77,7 +77,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public TObject Result { get; }
         public AsyncOperationStatus Status { get; }
-        public bool IsDone => true;
         public TObject WaitForCompletion() => Result;
     }
 }

@@ -10,26 +10,12 @@ namespace UnityEngine
         internal bool activeFlag = true;
         internal bool assetFlag;
 
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
             transform = new Transform();
             Attach(transform, false);
             Engine.objects.Add(this);
-        }
-
-        public GameObject(string name, params Type[] components)
-            : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         public Transform transform { get; }
@@ -131,12 +117,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -148,12 +128,6 @@ namespace UnityEngine
                 }
             }
             return list.ToArray();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            T[] found = GetComponentsInChildren<T>(false);
-            return found.Length > 0 ? found[0] : default;
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -176,19 +150,6 @@ namespace UnityEngine
                     CollectInChildren(child.gameObject, into, includeInactive);
                 }
             }
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parentTransform)
-            {
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default;
         }
     }
 }

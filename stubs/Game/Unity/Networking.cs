@@ -11,20 +11,6 @@ namespace UnityEngine.Networking
         public static bool active => true;
 
         public static GameObject FindLocalObject(NetworkInstanceId netId) => NetworkIdentity.Find(netId.Value);
-
-        public static void Spawn(GameObject obj)
-        {
-            NetworkIdentity id = obj ? obj.GetComponent<NetworkIdentity>() : null;
-            if (id)
-            {
-                _ = id.netId;
-            }
-        }
-    }
-
-    public static class NetworkClient
-    {
-        public static bool active => true;
     }
 
     [Serializable]
@@ -36,10 +22,6 @@ namespace UnityEngine.Networking
         }
 
         public uint Value { get; }
-        public static NetworkInstanceId Invalid => new NetworkInstanceId(uint.MaxValue);
-        public bool IsEmpty() => Value == 0;
-        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.Value == b.Value;
-        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.Value != b.Value;
         public bool Equals(NetworkInstanceId other) => Value == other.Value;
         public override bool Equals(object obj) => obj is NetworkInstanceId o && o.Value == Value;
         public override int GetHashCode() => (int)Value;
@@ -51,12 +33,6 @@ namespace UnityEngine.Networking
         private static uint nextId;
         private static readonly Dictionary<uint, NetworkIdentity> live = new Dictionary<uint, NetworkIdentity>();
         private uint id;
-
-        public bool localPlayerAuthority;
-        public bool hasAuthority => true;
-        public bool isServer => NetworkServer.active;
-        public bool isClient => NetworkClient.active;
-        public bool isLocalPlayer => true;
 
         // Assigned when first read on a scene object; an asset has none.
         public NetworkInstanceId netId
@@ -86,27 +62,6 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class NetworkBehaviour : MonoBehaviour
-    {
-        public bool isServer => NetworkServer.active;
-        public bool isClient => NetworkClient.active;
-        public bool hasAuthority => true;
-        public bool isLocalPlayer => true;
-
-        public NetworkInstanceId netId
-        {
-            get
-            {
-                NetworkIdentity ni = GetComponent<NetworkIdentity>();
-                return ni ? ni.netId : default;
-            }
-        }
-
-        public void SetDirtyBit(uint dirtyBit)
-        {
-        }
-    }
-
     public class NetworkWriter
     {
         private readonly MemoryStream stream = new MemoryStream();
@@ -117,21 +72,12 @@ namespace UnityEngine.Networking
             w = new BinaryWriter(stream);
         }
 
-        public int Position => (int)stream.Position;
         public byte[] ToArray() => stream.ToArray();
-        public byte[] AsArray() => stream.GetBuffer();
 
         public void Write(bool value) => w.Write(value);
         public void Write(byte value) => w.Write(value);
-        public void Write(sbyte value) => w.Write(value);
-        public void Write(short value) => w.Write(value);
-        public void Write(ushort value) => w.Write(value);
         public void Write(int value) => w.Write(value);
-        public void Write(uint value) => w.Write(value);
-        public void Write(long value) => w.Write(value);
-        public void Write(ulong value) => w.Write(value);
         public void Write(float value) => w.Write(value);
-        public void Write(double value) => w.Write(value);
 
         // Packed length + 1 (0 marks null), then the UTF-8 bytes.
         public void Write(string value)
@@ -146,10 +92,7 @@ namespace UnityEngine.Networking
             w.Write(bytes);
         }
 
-        public void Write(Vector2 v) => Floats(v.x, v.y);
         public void Write(Vector3 v) => Floats(v.x, v.y, v.z);
-        public void Write(Quaternion q) => Floats(q.x, q.y, q.z, q.w);
-        public void Write(Color c) => Floats(c.r, c.g, c.b, c.a);
 
         private void Floats(params float[] values)
         {
@@ -159,7 +102,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public void Write(NetworkInstanceId value) => WritePackedUInt32(value.Value);
         public void Write(GameObject value) => Write(value ? value.GetComponent<NetworkIdentity>() : null);
         public void Write(NetworkIdentity value) => WritePackedUInt32(value ? value.netId.Value : 0u);
         public void WritePackedUInt32(uint value) => WritePackedUInt64(value);
@@ -192,9 +134,6 @@ namespace UnityEngine.Networking
         {
         }
 
-        public int Position => pos;
-        public int Length => buffer.Length;
-
         private int Take(int n)
         {
             if (pos + n > buffer.Length)
@@ -207,15 +146,8 @@ namespace UnityEngine.Networking
 
         public bool ReadBoolean() => buffer[Take(1)] != 0;
         public byte ReadByte() => buffer[Take(1)];
-        public sbyte ReadSByte() => (sbyte)buffer[Take(1)];
-        public short ReadInt16() => BitConverter.ToInt16(Ordered(2), 0);
-        public ushort ReadUInt16() => BitConverter.ToUInt16(Ordered(2), 0);
         public int ReadInt32() => BitConverter.ToInt32(Ordered(4), 0);
-        public uint ReadUInt32() => BitConverter.ToUInt32(Ordered(4), 0);
-        public long ReadInt64() => BitConverter.ToInt64(Ordered(8), 0);
-        public ulong ReadUInt64() => BitConverter.ToUInt64(Ordered(8), 0);
         public float ReadSingle() => BitConverter.ToSingle(Ordered(4), 0);
-        public double ReadDouble() => BitConverter.ToDouble(Ordered(8), 0);
 
         // Little-endian bytes in the machine's order.
         private byte[] Ordered(int n)
@@ -240,18 +172,9 @@ namespace UnityEngine.Networking
             return Encoding.UTF8.GetString(buffer, Take(len), len);
         }
 
-        public Vector2 ReadVector2() => new Vector2(ReadSingle(), ReadSingle());
         public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
-        public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
-        public Color ReadColor() => new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
         public NetworkInstanceId ReadNetworkId() => new NetworkInstanceId(ReadPackedUInt32());
         public GameObject ReadGameObject() => NetworkServer.FindLocalObject(ReadNetworkId());
-
-        public NetworkIdentity ReadNetworkIdentity()
-        {
-            GameObject go = ReadGameObject();
-            return go ? go.GetComponent<NetworkIdentity>() : null;
-        }
 
         public uint ReadPackedUInt32()
         {
@@ -277,36 +200,5 @@ namespace UnityEngine.Networking
             }
             throw new FormatException("NetworkReader: bad packed integer");
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SyncVarAttribute : Attribute
-    {
-        public string hook;
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ServerAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ServerCallbackAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ClientAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class CommandAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ClientRpcAttribute : Attribute
-    {
     }
 }

@@ -9,14 +9,7 @@ namespace UnityEngine.Rendering.PostProcessing
         public bool isGlobal;
         public float priority;
         public float weight = 1f;
-        public float blendDistance;
         public PostProcessProfile sharedProfile;
-
-        public PostProcessProfile profile
-        {
-            get => sharedProfile;
-            set => sharedProfile = value;
-        }
     }
 
     public class PostProcessProfile : ScriptableObject
@@ -29,31 +22,10 @@ namespace UnityEngine.Rendering.PostProcessing
             settings.Add(s);
             return s;
         }
-
-        public bool HasSettings<T>() where T : PostProcessEffectSettings => GetSetting<T>() != null;
-
-        public T GetSetting<T>() where T : PostProcessEffectSettings
-        {
-            foreach (PostProcessEffectSettings s in settings)
-            {
-                if (s is T t)
-                {
-                    return t;
-                }
-            }
-            return null;
-        }
-
-        public bool TryGetSettings<T>(out T outSetting) where T : PostProcessEffectSettings
-        {
-            outSetting = GetSetting<T>();
-            return outSetting != null;
-        }
     }
 
     public class PostProcessEffectSettings : ScriptableObject
     {
-        public bool active = true;
         public BoolParameter enabled = new BoolParameter { value = true, overrideState = true };
     }
 
@@ -68,8 +40,6 @@ namespace UnityEngine.Rendering.PostProcessing
             overrideState = true;
             value = x;
         }
-
-        public static implicit operator T(ParameterOverride<T> prop) => prop.value;
     }
 
     [Serializable]
@@ -78,17 +48,7 @@ namespace UnityEngine.Rendering.PostProcessing
     }
 
     [Serializable]
-    public sealed class IntParameter : ParameterOverride<int>
-    {
-    }
-
-    [Serializable]
     public sealed class BoolParameter : ParameterOverride<bool>
-    {
-    }
-
-    [Serializable]
-    public sealed class ColorParameter : ParameterOverride<Color>
     {
     }
 
@@ -98,8 +58,5 @@ namespace UnityEngine.Rendering.PostProcessing
         public FloatParameter contrast = new FloatParameter();
         public FloatParameter hueShift = new FloatParameter();
         public FloatParameter postExposure = new FloatParameter();
-        public FloatParameter temperature = new FloatParameter();
-        public FloatParameter tint = new FloatParameter();
-        public ColorParameter colorFilter = new ColorParameter { value = Color.white };
     }
 }
