@@ -19,6 +19,7 @@ using RoR2.ContentManagement;
 using RoR2.Projectile;
 using RoR2.Skills;
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 using Object = UnityEngine.Object;
 
 public static class Program
@@ -144,7 +145,10 @@ public static class Program
     {
         var projectiles = InstanceTracker.GetInstancesList<ProjectileController>().Where(p => p)
             .Select(p => $"{p.name} {p.transform.position}{(p.GetComponent<Rigidbody>() is Rigidbody r && r.isKinematic ? " held" : "")}");
-        Debug.Log($"watch: Diego {diego.transform.position} holding {Held(diego)}; " + string.Join("; ", enemies.Select(e => $"{e.name} {e.transform.position} {EntityStateMachine.FindByCustomName(e.gameObject, "Body").state.GetType().Name}"))
+        var volume = (PostProcessVolume)Component(diego, "TimeStop").GetType()
+            .GetField("volume", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var grade = volume ? $"grade weight {volume.weight:0.##}, saturation {((ColorGrading)volume.sharedProfile.settings[0]).saturation.value}; " : "";
+        Debug.Log($"watch: Diego {diego.transform.position} holding {Held(diego)}; {grade}" + string.Join("; ", enemies.Select(e => $"{e.name} {e.transform.position} {EntityStateMachine.FindByCustomName(e.gameObject, "Body").state.GetType().Name}"))
                   + "; " + string.Join("; ", projectiles));
     }
 
