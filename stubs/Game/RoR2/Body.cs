@@ -40,10 +40,7 @@ namespace RoR2
         public ModelLocator modelLocator { get; private set; }
 
         public float maxHealth => baseMaxHealth;
-        public float regen => baseRegen;
-        public float armor => baseArmor;
         public float moveSpeed => baseMoveSpeed;
-        public int maxJumpCount => baseJumpCount;
         public float damage => baseDamage;
         public float attackSpeed => baseAttackSpeed;
         public float crit => baseCrit;

@@ -54,11 +54,6 @@ namespace RoR2
             return any;
         }
 
-        public static string GetBestBodyName(GameObject bodyObject)
-        {
-            var body = bodyObject ? bodyObject.GetComponent<CharacterBody>() : null;
-            return body ? Language.GetString(body.baseNameToken) : bodyObject ? bodyObject.name : "nothing";
-        }
     }
 
     public struct LayerIndex

@@ -23,14 +23,10 @@ namespace RoR2.Skills
         public int requiredStock = 1;
         public int stockToConsume = 1;
         public bool fullRestockOnAssign = true;
-        public bool beginSkillCooldownOnSkillEnd;
-        public bool resetCooldownTimerOnUse;
-        public bool dontAllowPastMaxStocks;
         public bool isCombatSkill = true;
         public bool mustKeyPress;
         public bool cancelSprintingOnActivation = true;
         public bool forceSprintDuringState;
-        public bool canceledFromSprinting;
 
         public virtual bool CanExecute(GenericSkill skillSlot) =>
             skillSlot.stateMachine && !skillSlot.stateMachine.HasPendingState()
@@ -185,34 +181,23 @@ namespace RoR2.CharacterAI
     {
         public enum TargetType
         {
-            CurrentEnemy,
-            NearestFriendlyInSkillRange,
-            CurrentLeader,
-            Custom
+            CurrentEnemy
         }
 
         public enum MovementType
         {
-            Stop,
             ChaseMoveTarget,
-            StrafeMovetarget,
-            FleeMoveTarget
+            StrafeMovetarget
         }
 
         public enum AimType
         {
-            None,
-            MoveDirection,
-            AtMoveTarget,
-            AtCurrentEnemy,
-            AtCurrentLeader
+            MoveDirection
         }
 
         public enum ButtonPressType
         {
-            Hold,
-            Abstain,
-            TapContinuous
+            Hold
         }
 
         public string customName;
