@@ -49,7 +49,6 @@ namespace BepInEx
         public BepInPlugin Metadata { get; internal set; }
         public IEnumerable<BepInDependency> Dependencies { get; internal set; }
         public string Location { get; internal set; }
-        public BaseUnityPlugin Instance { get; internal set; }
         internal Type type;
     }
 
@@ -107,8 +106,7 @@ namespace BepInEx.Bootstrap
                 Loading = info;
                 try
                 {
-                    info.Instance = (BaseUnityPlugin)manager.AddComponent(info.type);
-                    info.Instance.info = info;
+                    ((BaseUnityPlugin)manager.AddComponent(info.type)).info = info;
                     PluginInfos[info.Metadata.GUID] = info;
                     Debug.Log($"Loaded plugin {info.Metadata.GUID} {info.Metadata.Version}");
                 }

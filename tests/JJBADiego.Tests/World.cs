@@ -67,11 +67,11 @@ namespace JJBADiego.Tests
             Engine.Run(seconds);
         }
 
-        public static T Field<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+        private static System.Reflection.FieldInfo FieldOf(object target, string name) =>
+            target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
-        public static void SetField(object target, string name, object value) =>
-            target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+        public static T Field<T>(object target, string name) => (T)FieldOf(target, name).GetValue(target);
+        public static void SetField(object target, string name, object value) => FieldOf(target, name).SetValue(target, value);
 
         /// <summary>Runs the README's start command from a copy of the host's output folder.</summary>
         public static string Host(Action<string> prepare, params string[] args)

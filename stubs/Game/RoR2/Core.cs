@@ -271,8 +271,6 @@ namespace RoR2.ContentManagement
 
         public static void AddContentPack(ContentPack pack) => packs.Add(pack);
 
-        public static IEnumerable<ContentPack> allLoadedContentPacks => packs;
-
         public static void LoadContent()
         {
             soundEvents.Clear();
@@ -289,7 +287,6 @@ namespace RoR2.ContentManagement
             index >= 0 && (int)index < soundEvents.Count ? soundEvents[(int)index] : null;
 
         public static IEnumerable<SurvivorDef> survivorDefs => packs.SelectMany(p => p.survivorDefs);
-        public static IEnumerable<GameObject> bodyPrefabs => packs.SelectMany(p => p.bodyPrefabs);
         public static IEnumerable<GameObject> masterPrefabs => packs.SelectMany(p => p.masterPrefabs);
         public static IEnumerable<GameObject> projectilePrefabs => packs.SelectMany(p => p.projectilePrefabs);
         public static IEnumerable<Type> entityStateTypes => packs.SelectMany(p => p.entityStateTypes);
