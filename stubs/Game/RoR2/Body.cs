@@ -264,13 +264,26 @@ namespace RoR2
         };
     }
 
-    /// <summary>Moves the body by its velocity each fixed step (no collisions, no gravity).</summary>
+    /// <summary>Moves the body by its velocity each fixed step (no collisions); a body above the host's
+    /// flat ground (y 0) falls under gravity and stops on it.</summary>
     public class CharacterMotor : MonoBehaviour
     {
         public Vector3 velocity;
         public float mass = 100f;
 
-        private void FixedUpdate() => transform.position += velocity * Time.fixedDeltaTime;
+        private void FixedUpdate()
+        {
+            bool airborne = transform.position.y > 0f;
+            if (airborne)
+                velocity.y -= 9.81f * Time.fixedDeltaTime;
+            var position = transform.position + velocity * Time.fixedDeltaTime;
+            if (airborne && position.y <= 0f)
+            {
+                position.y = 0f;
+                velocity.y = 0f;
+            }
+            transform.position = position;
+        }
     }
 
     public class CharacterDirection : MonoBehaviour
