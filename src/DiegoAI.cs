@@ -21,42 +21,6 @@ namespace JJBAMod.Survivors.Diego
             baseAI.aimVectorDampTime = 0.1f;
             baseAI.aimVectorMaxSpeed = 360;
 
-            AISkillDriver punchDriver = master.AddComponent<AISkillDriver>();
-            punchDriver.customName = "Use Primary Swing";
-            punchDriver.skillSlot = SkillSlot.Primary;
-            punchDriver.requiredSkill = null;
-            punchDriver.requireSkillReady = false;
-            punchDriver.requireEquipmentReady = false;
-            // Infinite bounds on both health fractions mean health never gates this driver.
-            punchDriver.minUserHealthFraction = float.NegativeInfinity;
-            punchDriver.maxUserHealthFraction = float.PositiveInfinity;
-            punchDriver.minTargetHealthFraction = float.NegativeInfinity;
-            punchDriver.maxTargetHealthFraction = float.PositiveInfinity;
-            punchDriver.minDistance = 0f;
-            // The punch is only chosen while the enemy is within 8 m.
-            punchDriver.maxDistance = 8;
-            punchDriver.selectionRequiresTargetLoS = false;
-            punchDriver.selectionRequiresOnGround = false;
-            punchDriver.selectionRequiresAimTarget = false;
-            // -1 lets the driver be selected any number of times.
-            punchDriver.maxTimesSelected = -1;
-            punchDriver.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
-            punchDriver.activationRequiresTargetLoS = false;
-            punchDriver.activationRequiresAimTargetLoS = false;
-            punchDriver.activationRequiresAimConfirmation = false;
-            punchDriver.movementType = AISkillDriver.MovementType.ChaseMoveTarget;
-            punchDriver.moveInputScale = 1f;
-            // The AI aims along its movement, so while chasing it faces the enemy.
-            punchDriver.aimType = AISkillDriver.AimType.MoveDirection;
-            punchDriver.ignoreNodeGraph = false;
-            punchDriver.shouldSprint = false;
-            punchDriver.shouldFireEquipment = false;
-            punchDriver.buttonPressType = AISkillDriver.ButtonPressType.Hold;
-            punchDriver.driverUpdateTimerOverride = -1f;
-            punchDriver.resetCurrentEnemyOnNextDriverSelection = false;
-            punchDriver.noRepeat = false;
-            punchDriver.nextHighPriorityOverride = null;
-
             AISkillDriver knifeDriver = master.AddComponent<AISkillDriver>();
             knifeDriver.customName = "Use Secondary First Bomb";
             knifeDriver.skillSlot = SkillSlot.Secondary;
@@ -121,6 +85,42 @@ namespace JJBAMod.Survivors.Diego
             specialDriver.moveInputScale = 1f;
             specialDriver.aimType = AISkillDriver.AimType.MoveDirection;
             specialDriver.buttonPressType = AISkillDriver.ButtonPressType.Hold;
+
+            AISkillDriver punchDriver = master.AddComponent<AISkillDriver>();
+            punchDriver.customName = "Use Primary Swing";
+            punchDriver.skillSlot = SkillSlot.Primary;
+            punchDriver.requiredSkill = null;
+            punchDriver.requireSkillReady = false;
+            punchDriver.requireEquipmentReady = false;
+            // Infinite bounds on both health fractions mean health never gates this driver.
+            punchDriver.minUserHealthFraction = float.NegativeInfinity;
+            punchDriver.maxUserHealthFraction = float.PositiveInfinity;
+            punchDriver.minTargetHealthFraction = float.NegativeInfinity;
+            punchDriver.maxTargetHealthFraction = float.PositiveInfinity;
+            punchDriver.minDistance = 0f;
+            // The punch is only chosen while the enemy is within 8 m.
+            punchDriver.maxDistance = 8;
+            punchDriver.selectionRequiresTargetLoS = false;
+            punchDriver.selectionRequiresOnGround = false;
+            punchDriver.selectionRequiresAimTarget = false;
+            // -1 lets the driver be selected any number of times.
+            punchDriver.maxTimesSelected = -1;
+            punchDriver.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
+            punchDriver.activationRequiresTargetLoS = false;
+            punchDriver.activationRequiresAimTargetLoS = false;
+            punchDriver.activationRequiresAimConfirmation = false;
+            punchDriver.movementType = AISkillDriver.MovementType.ChaseMoveTarget;
+            punchDriver.moveInputScale = 1f;
+            // The AI aims along its movement, so while chasing it faces the enemy.
+            punchDriver.aimType = AISkillDriver.AimType.MoveDirection;
+            punchDriver.ignoreNodeGraph = false;
+            punchDriver.shouldSprint = false;
+            punchDriver.shouldFireEquipment = false;
+            punchDriver.buttonPressType = AISkillDriver.ButtonPressType.Hold;
+            punchDriver.driverUpdateTimerOverride = -1f;
+            punchDriver.resetCurrentEnemyOnNextDriverSelection = false;
+            punchDriver.noRepeat = false;
+            punchDriver.nextHighPriorityOverride = null;
 
             AISkillDriver chaseDriver = master.AddComponent<AISkillDriver>();
             chaseDriver.customName = "Chase";

@@ -44,7 +44,13 @@ namespace JJBAMod.Survivors.Diego.Components
             if (Running)
             {
                 // A recast while running only extends the stop and never shortens it. It does not
-                // count as a second stop in activeStops.
+                // count as a second stop in activeStops. An extension catches the bodies again, so
+                // those already frozen hang for the new length too.
+                if (duration > remaining && NetworkServer.active)
+                {
+                    caught.Clear();
+                    FreezeEverything(duration);
+                }
                 remaining = Mathf.Max(remaining, duration);
                 return;
             }
@@ -70,7 +76,7 @@ namespace JJBAMod.Survivors.Diego.Components
             foreach (CharacterBody target in CharacterBody.readOnlyInstancesList)
             {
                 // The caught set keeps a body from being interrupted again on every refreeze. It
-                // is only cleared in End.
+                // is cleared in End and when a recast extends the stop.
                 if (!target || !target.healthComponent || !target.healthComponent.alive || caught.Contains(target))
                 {
                     continue;

@@ -51,7 +51,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                     var targetBodyRadius = target.healthComponent.body ? target.healthComponent.body.radius : 1f;
                     // Landing point is the target's radius plus 2 past it on the far side, so the
                     // player faces back toward it.
-                    destination = target.healthComponent.body.footPosition + directionToTarget * (targetBodyRadius + 2f);
+                    destination = (target.healthComponent.body ? target.healthComponent.body.footPosition : target.transform.position) + directionToTarget * (targetBodyRadius + 2f);
                     if (characterDirection)
                         characterDirection.forward = -directionToTarget;
                 }

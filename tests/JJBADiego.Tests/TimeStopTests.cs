@@ -105,15 +105,17 @@ namespace JJBADiego.Tests
         }
 
         [Fact]
-        public void OverlappingStopsReleaseTogetherAndARecastNeverShortens()
+        public void OverlappingStopsReleaseTogetherAndARecastExtendsButNeverShortens()
         {
             var diego = World.Start(new Vector3(0, 0, 8));
             var other = Object.Instantiate(World.Survivor.bodyPrefab, new Vector3(5, 0, 0), Quaternion.identity);
             Engine.Step();
+            other.GetComponent<TimeStop>().Begin(1f);
+            diego.GetComponent<TimeStop>().Begin(0.5f);
             diego.GetComponent<TimeStop>().Begin(2f);
             diego.GetComponent<TimeStop>().Begin(0.5f);
-            other.GetComponent<TimeStop>().Begin(1f);
             Engine.Run(1.5f);
+            Assert.Equal("TimeStoppedState", State(World.Enemies[0]));
             Assert.True(TimeStop.Active);
             Assert.True(diego.GetComponent<TimeStop>().Running);
             Engine.Run(0.6f);
