@@ -22,7 +22,7 @@ namespace JJBAMod.Survivors.Diego
             baseAI.aimVectorMaxSpeed = 360;
 
             AISkillDriver knifeDriver = master.AddComponent<AISkillDriver>();
-            knifeDriver.customName = "Use Secondary First Bomb";
+            knifeDriver.customName = "Use Secondary Knife Throw";
             knifeDriver.skillSlot = SkillSlot.Secondary;
             // Only chosen when the secondary is ready; otherwise selection falls through to the
             // next driver.
@@ -43,31 +43,31 @@ namespace JJBAMod.Survivors.Diego
             knifeDriver.aimType = AISkillDriver.AimType.MoveDirection;
             knifeDriver.buttonPressType = AISkillDriver.ButtonPressType.Hold;
 
-            AISkillDriver blinkDriver = master.AddComponent<AISkillDriver>();
-            blinkDriver.customName = "Use Utility Bomb Dash";
-            blinkDriver.skillSlot = SkillSlot.Utility;
-            blinkDriver.requireSkillReady = true;
+            AISkillDriver dashDriver = master.AddComponent<AISkillDriver>();
+            dashDriver.customName = "Use Utility Dash";
+            dashDriver.skillSlot = SkillSlot.Utility;
+            dashDriver.requireSkillReady = true;
             // Covers the 8 to 20 m band just outside punch range, and only with line of sight at
             // selection.
-            blinkDriver.minDistance = 8;
-            blinkDriver.maxDistance = 20;
-            blinkDriver.selectionRequiresTargetLoS = true;
-            blinkDriver.selectionRequiresOnGround = false;
-            blinkDriver.selectionRequiresAimTarget = false;
-            blinkDriver.maxTimesSelected = -1;
-            blinkDriver.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
-            blinkDriver.activationRequiresTargetLoS = false;
-            blinkDriver.activationRequiresAimTargetLoS = false;
-            blinkDriver.activationRequiresAimConfirmation = false;
+            dashDriver.minDistance = 8;
+            dashDriver.maxDistance = 20;
+            dashDriver.selectionRequiresTargetLoS = true;
+            dashDriver.selectionRequiresOnGround = false;
+            dashDriver.selectionRequiresAimTarget = false;
+            dashDriver.maxTimesSelected = -1;
+            dashDriver.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
+            dashDriver.activationRequiresTargetLoS = false;
+            dashDriver.activationRequiresAimTargetLoS = false;
+            dashDriver.activationRequiresAimConfirmation = false;
             // Strafes around the enemy instead of closing in.
-            blinkDriver.movementType = AISkillDriver.MovementType.StrafeMovetarget;
-            blinkDriver.moveInputScale = 1f;
-            blinkDriver.aimType = AISkillDriver.AimType.MoveDirection;
-            blinkDriver.buttonPressType = AISkillDriver.ButtonPressType.Hold;
+            dashDriver.movementType = AISkillDriver.MovementType.StrafeMovetarget;
+            dashDriver.moveInputScale = 1f;
+            dashDriver.aimType = AISkillDriver.AimType.MoveDirection;
+            dashDriver.buttonPressType = AISkillDriver.ButtonPressType.Hold;
 
             // Special
             AISkillDriver specialDriver = master.AddComponent<AISkillDriver>();
-            specialDriver.customName = "Use Special Sheer Heart Attack";
+            specialDriver.customName = "Use Special Muda Rush";
             specialDriver.skillSlot = SkillSlot.Special;
             specialDriver.requireSkillReady = true;
             specialDriver.minDistance = 0f;

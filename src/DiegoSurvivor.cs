@@ -314,11 +314,11 @@ namespace JJBAMod.Survivors.Diego
             #endregion
 
             #region special
-            #region another one
+            #region muda rush
             // Special — Muda Rush, twelve punches and a big one.
             Modules.Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Special, false);
 
-            var more = Modules.Skills.CreateSkillDef<Modules.Stands.StandSkillDef>(new Modules.SkillDefInfo
+            var rush = Modules.Skills.CreateSkillDef<Modules.Stands.StandSkillDef>(new Modules.SkillDefInfo
             {
                 skillName = "DiegoMudaRush",
                 skillNameToken = "TELTELIX_DIEGO_SPECIAL_RUSH_NAME",
@@ -337,13 +337,13 @@ namespace JJBAMod.Survivors.Diego
                 isCombatSkill = true,
                 cancelSprintingOnActivation = true
             });
-            more.standCost = 30f;
+            rush.standCost = 30f;
 
-            Modules.Skills.AddSpecialSkills(bodyPrefab, more);
+            Modules.Skills.AddSpecialSkills(bodyPrefab, rush);
             #endregion
 
             #region stands special
-            var stop = Modules.Skills.CreateSkillDef<Modules.Stands.StandSkillDef>(new Modules.SkillDefInfo
+            var timeSkip = Modules.Skills.CreateSkillDef<Modules.Stands.StandSkillDef>(new Modules.SkillDefInfo
             {
                 skillName = "DiegoTimeSkip",
                 skillNameToken = "TELTELIX_DIEGO_STANDSPECIAL_NAME",
@@ -363,9 +363,9 @@ namespace JJBAMod.Survivors.Diego
                 isCombatSkill = true,
                 cancelSprintingOnActivation = false
             });
-            stop.standCost = 20f;
+            timeSkip.standCost = 20f;
 
-            Modules.ExtraSkills.AddStandSpecial(bodyPrefab, stop);
+            Modules.ExtraSkills.AddStandSpecial(bodyPrefab, timeSkip);
             #endregion
             #endregion
 

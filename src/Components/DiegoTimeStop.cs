@@ -558,25 +558,25 @@ namespace JJBAMod.Survivors.Diego.Components
                 return;
             }
 
-            Vector3 size3 = bounds.size;
+            Vector3 boundsSize = bounds.size;
             // Picks the longest axis of the combined bounds; on a tie x wins over y and y over z.
             // A 0.2 x 0.5 x 1.4 gun gives index 2 (z).
-            int long1 = size3.x >= size3.y && size3.x >= size3.z ? 0 : (size3.y >= size3.z ? 1 : 2);
-            int long2 = -1;
+            int longest = boundsSize.x >= boundsSize.y && boundsSize.x >= boundsSize.z ? 0 : (boundsSize.y >= boundsSize.z ? 1 : 2);
+            int secondLongest = -1;
             for (int i = 0; i < 3; i++)
             {
                 // The second longest is the longest of the two remaining axes. In the 0.2 x 0.5 x
                 // 1.4 case that is y, so the grip runs along y.
-                if (i != long1 && (long2 < 0 || size3[i] > size3[long2]))
+                if (i != longest && (secondLongest < 0 || boundsSize[i] > boundsSize[secondLongest]))
                 {
-                    long2 = i;
+                    secondLongest = i;
                 }
             }
 
             // The sign comes from which side of the root the mesh center sits on. A barrel
             // centered at z = 0.6 points to +z, and one at z = -0.6 points to -z.
-            barrelLocal = Axis(long1, bounds.center[long1]);
-            gripLocal = Axis(long2, bounds.center[long2]);
+            barrelLocal = Axis(longest, bounds.center[longest]);
+            gripLocal = Axis(secondLongest, bounds.center[secondLongest]);
         }
 
         private static Vector3 Axis(int index, float side)

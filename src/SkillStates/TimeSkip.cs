@@ -45,9 +45,9 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                 {
                     // Horizontal direction from the player to the target; if they overlap, current
                     // facing is used.
-                    var toPlayer = target.transform.position - characterBody.footPosition;
-                    toPlayer.y = 0f;
-                    var directionToTarget = toPlayer.sqrMagnitude > .01f ? toPlayer.normalized : characterDirection.forward;
+                    var toTarget = target.transform.position - characterBody.footPosition;
+                    toTarget.y = 0f;
+                    var directionToTarget = toTarget.sqrMagnitude > .01f ? toTarget.normalized : characterDirection.forward;
                     var targetBodyRadius = target.healthComponent.body ? target.healthComponent.body.radius : 1f;
                     // Landing point is the target's radius plus 2 past it on the far side, so the
                     // player faces back toward it.

@@ -51,7 +51,7 @@ namespace JJBADiego.Tests
             Assert.Equal(new[] { "DiegoKnifeProjectile", "DiegoBulletProjectile", "DiegoGasolineFire", "DiegoGasCanProjectile" },
                 ContentManager.projectilePrefabs.Select(p => p.name));
             var master = ContentManager.masterPrefabs.Single(m => m.name == "TeltelixDiegoMonsterMaster");
-            Assert.Equal(new[] { "Use Secondary First Bomb", "Use Utility Bomb Dash", "Use Special Sheer Heart Attack", "Use Primary Swing", "Chase" },
+            Assert.Equal(new[] { "Use Secondary Knife Throw", "Use Utility Dash", "Use Special Muda Rush", "Use Primary Swing", "Chase" },
                 master.GetComponents<AISkillDriver>().Select(d => d.customName));
             Assert.Equal(0.1f, master.GetComponent<BaseAI>().aimVectorDampTime);
         }
