@@ -84,7 +84,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                 damage = 3f * damageStat,
                 force = 500f,
                 crit = RollCrit(),
-                damageTypeOverride = DamageTypeCombo.GenericSpecial | (DamageTypeCombo)DamageType.IgniteOnHit
+                damageTypeOverride = DamageTypeCombo.GenericSpecial | DamageType.IgniteOnHit
             });
         }
 
