@@ -80,7 +80,7 @@ namespace JJBAMod.Survivors.Diego
             Object.DestroyImmediate(bulletProjectilePrefab.GetComponent<ProjectileSingleTargetImpact>());
 
             ProjectileImpactExplosion explosion = bulletProjectilePrefab.AddComponent<ProjectileImpactExplosion>();
-            explosion.blastRadius = 9f;     // ultimateBulletBlastRadius
+            explosion.blastRadius = DiegoStaticValues.ultimateBulletBlastRadius;
             explosion.blastDamageCoefficient = 1f;
             explosion.blastProcCoefficient = 1f;
             explosion.destroyOnEnemy = true;
@@ -112,11 +112,10 @@ namespace JJBAMod.Survivors.Diego
             gasCanProjectilePrefab = Asset.CloneProjectilePrefab("CommandoGrenadeProjectile", "DiegoGasCanProjectile");
 
             ProjectileSimple simple = gasCanProjectilePrefab.GetComponent<ProjectileSimple>();
-            // 55 matches gasolineSpeed; this literal does not read the constant.
-            if (simple) simple.desiredForwardSpeed = 55;
+            if (simple) simple.desiredForwardSpeed = DiegoStaticValues.gasolineSpeed;
 
             ProjectileImpactExplosion explosion = gasCanProjectilePrefab.GetComponent<ProjectileImpactExplosion>();
-            explosion.blastRadius = 7f;
+            explosion.blastRadius = DiegoStaticValues.gasolineBlastRadius;
             explosion.blastDamageCoefficient = 1f;
             explosion.blastProcCoefficient = 1f;
             explosion.destroyOnEnemy = true;
@@ -140,9 +139,9 @@ namespace JJBAMod.Survivors.Diego
                     // If the can is fired at 300% (gasolineBlastDamageCoefficient), each tick
                     // deals 300% × 0.2 = 60%. Three ticks a second give the 180% a second shown in
                     // the description.
-                    zone.resetFrequency = 3f;                  // gasolineFireTicksPerSecond
+                    zone.resetFrequency = DiegoStaticValues.gasolineFireTicksPerSecond;
                     zone.overlapProcCoefficient = 0.3f;
-                    zone.lifetime = 6f;                        // gasolineFireDuration
+                    zone.lifetime = DiegoStaticValues.gasolineFireDuration;
                 }
 
                 ProjectileDamage damage = pool.GetComponent<ProjectileDamage>();
@@ -170,8 +169,7 @@ namespace JJBAMod.Survivors.Diego
             if (_assetBundle.LoadAsset<GameObject>("DiegoGasCanGhost") != null)
             {
                 controller.ghostPrefab = Asset.CreateProjectileGhostPrefab(_assetBundle, "DiegoGasCanGhost");
-                // 1.6 matches gasCanGhostScale, which is not read here.
-                controller.ghostPrefab.transform.localScale = Vector3.one * 1.6f;
+                controller.ghostPrefab.transform.localScale = Vector3.one * DiegoStaticValues.gasCanGhostScale;
             }
 
             Content.AddProjectilePrefab(gasCanProjectilePrefab);
@@ -216,9 +214,8 @@ namespace JJBAMod.Survivors.Diego
             if (!projectileSimple)
                 projectileSimple = knifeProjectilePrefab.AddComponent<ProjectileSimple>();
 
-            // 110 m/s for 1.2 s gives a reach of about 132 m. The speed duplicates knifeSpeed as a
-            // literal.
-            projectileSimple.desiredForwardSpeed = 110f;
+            // At knifeSpeed 110 and a 1.2s lifetime, a knife covers about 132m before it expires.
+            projectileSimple.desiredForwardSpeed = DiegoStaticValues.knifeSpeed;
             // Velocity is applied on every update, not only at launch.
             projectileSimple.updateAfterFiring = true;
             projectileSimple.lifetime = 1.2f;

@@ -3,8 +3,9 @@ using UnityEngine;
 namespace JJBAMod.Survivors.Diego
 {
     /// <summary>
-    /// Tuning values, mostly read by DiegoTokens. DiegoAssets repeats several of them as literals
-    /// (55, 7, 6, 3, 110, 9, 1.6), so changing a value here does not change those projectiles.
+    /// Tuning values, read by DiegoTokens, DiegoAssets and the skill states.
+    /// Coefficients are multiples of base damage: 2.6 is 260%. Stand costs are taken from the stand
+    /// meter.
     /// </summary>
     public static class DiegoStaticValues
     {

@@ -452,7 +452,7 @@ namespace JJBAMod.Survivors.Diego.Components
             // The age * 110 >= 1.5 test means about 0.0136 seconds of flight must pass first, so
             // the knife gets going before a running stop can catch it. Knives thrown during a stop
             // still hang.
-            if (!hanging && TimeStop.Active && age * 110f >= 1.5f)
+            if (!hanging && TimeStop.Active && age * DiegoStaticValues.knifeSpeed >= DiegoStaticValues.knifeHangDistance)
             {
                 hanging = true;
                 hangStart = age;
