@@ -90,7 +90,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                     position = origin,
                     rotation = Util.QuaternionSafeLookRotation(direction),
                     owner = gameObject,
-                    damage = damageStat * 1.6f,
+                    damage = damageStat * DiegoStaticValues.knifeDamageCoefficient,
                     force = 100f,
                     crit = RollCrit(),
                     damageTypeOverride = DamageTypeCombo.GenericSecondary

@@ -91,7 +91,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                 Util.PlaySound(DiegoSounds.standPunchSwings[hitsDone % DiegoSounds.standPunchSwings.Length], standUser ? standUser.StandObject : gameObject);
 
                 if (isAuthority)
-                    Hit(0.7f, 200f, 0);
+                    Hit(DiegoStaticValues.rushHitDamageCoefficient, 200f, 0);
             }
 
             if (!finished && fixedAge >= rushDuration)
@@ -106,7 +106,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                     standUser.PlayStandAnimation("Punch3", 0.05f);
 
                 if (isAuthority)
-                    Hit(5f, 3000f, 2);
+                    Hit(DiegoStaticValues.rushFinisherDamageCoefficient, 3000f, 2);
             }
 
             if (isAuthority && fixedAge >= TotalDuration)

@@ -60,7 +60,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                     attacker = gameObject,
                     inflictor = gameObject,
                     teamIndex = GetTeam(),
-                    damage = 3.5f * damageStat,
+                    damage = DiegoStaticValues.dashDamageCoefficient * damageStat,
                     procCoefficient = 1f,
                     hitEffectPrefab = SharedEffects.punchHitImpactEffect,
                     forceVector = forwardDirection * 1200f + Vector3.up * 300f,

@@ -56,7 +56,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
 
             if (useStand)
             {
-                damageCoefficient = 2.6f;
+                damageCoefficient = DiegoStaticValues.punchDamageCoefficient;
                 hitStopDuration = 0f;
                 aimUser = false;
                 pushForce = 300f;
@@ -70,7 +70,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
             }
             else
             {
-                damageCoefficient = 1.2f;
+                damageCoefficient = DiegoStaticValues.diegoPunchDamageCoefficient;
                 hitStopDuration = .012f;
                 pushForce = 150f;
                 baseDuration = .9f;

@@ -78,7 +78,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                 Util.PlaySound("Play_JJBA_TimeStop", gameObject);
                 var stop = GetComponent<TimeStop>();
                 if (stop)
-                    stop.Begin(5f);
+                    stop.Begin(DiegoStaticValues.timeStopDuration);
             }
 
             if (isAuthority && fixedAge >= poseDuration)

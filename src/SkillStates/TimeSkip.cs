@@ -91,7 +91,7 @@ namespace JJBAMod.Survivors.Diego.SkillStates
                         attacker = gameObject,
                         inflictor = gameObject,
                         teamIndex = GetTeam(),
-                        damage = 7f * damageStat,
+                        damage = DiegoStaticValues.timeSkipDamageCoefficient * damageStat,
                         procCoefficient = 1f,
                         hitEffectPrefab = SharedEffects.punchHitImpactEffect,
                         forceVector = characterDirection.forward * 2500f,
